@@ -248,6 +248,7 @@ namespace RalveBex
 
         public void ClearTempFile()//存入数据库后
         {
+            File.Delete(System.Windows.Forms.Application.StartupPath + "\\usTemp1.jpg");
         }
 
 
