@@ -180,19 +180,17 @@ namespace RalveBex
                     if (Trows.Table.Columns[i].Caption != GJText)//为了下标为键
                     {
                         Xstr1 += Trows.Table.Columns[i].Caption + "= @" + Trows.Table.Columns[i].Caption;
-                        // A comma follows only columns before the second-to-last; the last column
-                        // supplies its own leading comma in the else branch.
-                        if (i < Trows.ItemArray.Length - 2)
-                            Xstr1 += ",";
+                        // A comma follows every column listed before the last one, wherever the key
+                        // stands.
+                        Xstr1 += ",";
                     }
                 }
                 else
                 {
 
-                    // The last column is always appended here even when it is GJText, after a
-                    // leading comma; the comma logic in the branch above assumes the key sits
-                    // among the earlier columns, so SET then lists every non-key column once.
-                    Xstr1 += "," + Trows.Table.Columns[i].Caption + "= @" + Trows.Table.Columns[i].Caption + " WHERE " + GJText + "=@" + Trows.Table.Columns[GJText].Caption;
+                    // The last column is always appended here even when it is GJText, so SET
+                    // lists every non-key column once.
+                    Xstr1 += Trows.Table.Columns[i].Caption + "= @" + Trows.Table.Columns[i].Caption + " WHERE " + GJText + "=@" + Trows.Table.Columns[GJText].Caption;
                 }
             }
             Cmd.UpdateCommand = new SqlCommand(Xstr1, Conn);

@@ -1,0 +1,145 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using RalveBex;
+using Xunit;
+
+// Starts the SQL Server stand-in from stubs/ on a fresh database file, on the port of the shipped SqlDBText.txt.
+public sealed class SqlServerStandIn : IDisposable
+{
+    readonly Process server;
+
+    public SqlServerStandIn()
+    {
+        File.Delete("SqlServer.db");
+        server = Process.Start(new ProcessStartInfo("mono", "SqlServer.exe SqlServer.db") { UseShellExecute = false, RedirectStandardOutput = true });
+        Assert.Equal("listening", server.StandardOutput.ReadLine());
+    }
+
+    public void Dispose()
+    {
+        server.Kill();
+        server.WaitForExit();
+    }
+}
+
+public class SqlDBbTests : IClassFixture<SqlServerStandIn>
+{
+    readonly SqlDBb db = new SqlDBb();
+
+    static void Exec(string sql)
+    {
+        SqlDBb.Conn.Open();
+        try { new SqlCommand(sql, SqlDBb.Conn).ExecuteNonQuery(); }
+        finally { SqlDBb.Conn.Close(); }
+    }
+
+    static DataTable People(string table)
+    {
+        Exec("CREATE TABLE " + table + " (id INTEGER PRIMARY KEY, name nvarchar(20), age int)");
+        var t = new DataTable();
+        t.Columns.Add("id", typeof(int));
+        t.Columns.Add("name");
+        t.Columns.Add("age", typeof(int));
+        t.Rows.Add(1, "Ann", 30);
+        t.Rows.Add(2, "Bob", 40);
+        return t;
+    }
+
+    static string Rows(DataTable t)
+    {
+        return string.Join(";", t.Rows.Cast<DataRow>().Select(r => string.Join(",", r.ItemArray)));
+    }
+
+    [Fact]
+    public void DsListAndDBListReturnRowsWithTypedColumns()
+    {
+        Exec("CREATE TABLE typed (id int PRIMARY KEY, big bigint, flag bit, f float, d decimal(10,2), at datetime, name nvarchar(20), memo nvarchar, pic varbinary)");
+        Exec("INSERT INTO typed VALUES (1, 5000000000, 1, 1.5, 12.34, '2024-01-02 03:04:05', 'Ann', 'long', X'0102')");
+        Exec("INSERT INTO typed (id) VALUES (2)");
+        var t = db.DBList("SELECT * FROM typed ORDER BY id");
+        Assert.Equal(new[] { typeof(int), typeof(long), typeof(bool), typeof(double), typeof(decimal), typeof(DateTime), typeof(string), typeof(string), typeof(byte[]) },
+            t.Columns.Cast<DataColumn>().Select(c => c.DataType));
+        Assert.Equal(new object[] { 1, 5000000000L, true, 1.5, 12.34m, new DateTime(2024, 1, 2, 3, 4, 5), "Ann", "long", new byte[] { 1, 2 } }, t.Rows[0].ItemArray);
+        Assert.True(t.Rows[1].ItemArray.Skip(1).All(v => v is DBNull));
+        Assert.Equal(2, db.DsList("SELECT * FROM typed").Tables[0].Rows.Count);
+    }
+
+    [Fact]
+    public void InsDbSendsEveryTypeAndGivesOneForADuplicateKeyAndTwoForAnotherError()
+    {
+        Exec("CREATE TABLE sent (id int PRIMARY KEY, big bigint, flag bit, f float, d decimal(10,2), at datetime, memo nvarchar, pic varbinary, blank nvarchar(5))");
+        var t = new DataTable();
+        foreach (var type in new[] { typeof(int), typeof(long), typeof(bool), typeof(double), typeof(decimal), typeof(DateTime), typeof(string), typeof(byte[]), typeof(string) })
+            t.Columns.Add("c" + t.Columns.Count, type);
+        string[] names = { "id", "big", "flag", "f", "d", "at", "memo", "pic", "blank" };
+        for (int i = 0; i < names.Length; i++) t.Columns[i].Caption = names[i];
+        var row = new object[] { 7, 5000000000L, true, 2.25, -3.5m, new DateTime(2023, 5, 6, 7, 8, 9), new string('x', 5000), Enumerable.Range(0, 9000).Select(i => (byte)i).ToArray(), DBNull.Value };
+        t.Rows.Add(row);
+        Assert.Equal("0", db.InsDb(t.Rows[0], "sent", "none"));
+        Assert.Equal(row, db.DBList("SELECT * FROM sent").Rows[0].ItemArray);
+        Assert.Equal("1", db.InsDb(t.Rows[0], "sent", "none"));
+        Assert.Equal("2", db.InsDb(t.Rows[0], "missing", "none"));
+    }
+
+    [Fact]
+    public void XInsDbInsertsEveryRowLeavingOutThePcsColumn()
+    {
+        var t = People("xins");
+        t.Rows[0]["id"] = 9;
+        db.XInsDb(t, "xins", "id");
+        Assert.Equal("1,Ann,30;2,Bob,40", Rows(db.DBList("SELECT * FROM xins ORDER BY id")));
+    }
+
+    [Fact]
+    public void UpDataDBAndXUpDataDBChangeRowsByKeyWhereverTheKeyStands()
+    {
+        var t = People("upd");
+        db.XInsDb(t, "upd", "");
+        t.Rows[0]["name"] = "Cy"; t.Rows[1]["name"] = "Di"; t.Rows[1]["age"] = 41;
+        db.XUpDataDB(t, "upd", "id");
+        Assert.Equal("1,Cy,30;2,Di,41", Rows(db.DBList("SELECT * FROM upd ORDER BY id")));
+        Assert.Equal("0", db.UpDataDB(db.DBList("SELECT name, age FROM upd WHERE id = 1").Rows[0], "upd", "age")); // key second to last
+        var keyFirst = db.DBList("SELECT id, name FROM upd WHERE id = 2");
+        keyFirst.Rows[0]["name"] = "Ed";
+        Assert.Equal("0", db.UpDataDB(keyFirst.Rows[0], "upd", "id")); // key first of two
+        Assert.Equal("1,Cy,30;2,Ed,41", Rows(db.DBList("SELECT * FROM upd ORDER BY id")));
+    }
+
+    [Fact]
+    public void DelDbAndXDelDbRemoveRowsByKey()
+    {
+        var t = People("del");
+        t.Rows.Add(3, "Cy", 50);
+        db.XInsDb(t, "del", "");
+        Assert.Equal("0", db.DelDb(t.Rows[2], "del", "id"));
+        t.Rows.RemoveAt(2);
+        db.XDelDb(t, "del", "name");
+        Assert.Equal(0, db.DBList("SELECT * FROM del").Rows.Count);
+    }
+
+    [Fact]
+    public void SqlDbUpDateWritesAddedChangedAndDeletedRowsBack()
+    {
+        db.XInsDb(People("upd2"), "upd2", "");
+        var t = db.DBList("SELECT * FROM upd2");
+        t.Rows[0]["age"] = 31;
+        t.Rows[1].Delete();
+        t.Rows.Add(3, "Cy", 50);
+        Assert.Equal("0", db.SqlDbUpDate(t, "upd2", "SELECT * FROM upd2"));
+        Assert.Equal("1,Ann,31;3,Cy,50", Rows(db.DBList("SELECT * FROM upd2 ORDER BY id")));
+    }
+
+    [Fact]
+    public void SqlDbUpDateGivesOneForASelectWithoutAKey()
+    {
+        Exec("CREATE TABLE nokey (name nvarchar(20))");
+        Exec("INSERT INTO nokey VALUES ('Ann')");
+        var t = db.DBList("SELECT * FROM nokey");
+        t.Rows[0]["name"] = "Bob";
+        Assert.Equal("1", db.SqlDbUpDate(t, "nokey", "SELECT * FROM nokey"));
+    }
+}
