@@ -400,14 +400,13 @@ namespace RalveBex
                     if (Trows.Table.Columns[i].Caption != GJText)//为了下标为键
                     {
                         Xstr1 += Trows.Table.Columns[i].Caption + "= @" + Trows.Table.Columns[i].Caption;
-                        if (i < Trows.ItemArray.Length - 2)
-                            Xstr1 += ",";
+                        Xstr1 += ",";
                     }
                 }
                 else
                 {
 
-                    Xstr1 += "," + Trows.Table.Columns[i].Caption + "= @" + Trows.Table.Columns[i].Caption + " WHERE " + GJText + "=@" + Trows.Table.Columns[GJText].Caption;
+                    Xstr1 += Trows.Table.Columns[i].Caption + "= @" + Trows.Table.Columns[i].Caption + " WHERE " + GJText + "=@" + Trows.Table.Columns[GJText].Caption;
                 }
             }
             Cmd.UpdateCommand = new System.Data.OleDb.OleDbCommand(Xstr1, Conn);

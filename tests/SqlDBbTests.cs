@@ -37,23 +37,6 @@ public class SqlDBbTests : IClassFixture<SqlServerStandIn>
         finally { SqlDBb.Conn.Close(); }
     }
 
-    static DataTable People(string table)
-    {
-        Exec("CREATE TABLE " + table + " (id INTEGER PRIMARY KEY, name nvarchar(20), age int)");
-        var t = new DataTable();
-        t.Columns.Add("id", typeof(int));
-        t.Columns.Add("name");
-        t.Columns.Add("age", typeof(int));
-        t.Rows.Add(1, "Ann", 30);
-        t.Rows.Add(2, "Bob", 40);
-        return t;
-    }
-
-    static string Rows(DataTable t)
-    {
-        return string.Join(";", t.Rows.Cast<DataRow>().Select(r => string.Join(",", r.ItemArray)));
-    }
-
     [Fact]
     public void DsListAndDBListReturnRowsWithTypedColumns()
     {
@@ -88,31 +71,31 @@ public class SqlDBbTests : IClassFixture<SqlServerStandIn>
     [Fact]
     public void XInsDbInsertsEveryRowLeavingOutThePcsColumn()
     {
-        var t = People("xins");
+        var t = Tables.People(Exec, "xins");
         t.Rows[0]["id"] = 9;
         db.XInsDb(t, "xins", "id");
-        Assert.Equal("1,Ann,30;2,Bob,40", Rows(db.DBList("SELECT * FROM xins ORDER BY id")));
+        Assert.Equal("1,Ann,30;2,Bob,40", Tables.Rows(db.DBList("SELECT * FROM xins ORDER BY id")));
     }
 
     [Fact]
     public void UpDataDBAndXUpDataDBChangeRowsByKeyWhereverTheKeyStands()
     {
-        var t = People("upd");
+        var t = Tables.People(Exec, "upd");
         db.XInsDb(t, "upd", "");
         t.Rows[0]["name"] = "Cy"; t.Rows[1]["name"] = "Di"; t.Rows[1]["age"] = 41;
         db.XUpDataDB(t, "upd", "id");
-        Assert.Equal("1,Cy,30;2,Di,41", Rows(db.DBList("SELECT * FROM upd ORDER BY id")));
+        Assert.Equal("1,Cy,30;2,Di,41", Tables.Rows(db.DBList("SELECT * FROM upd ORDER BY id")));
         Assert.Equal("0", db.UpDataDB(db.DBList("SELECT name, age FROM upd WHERE id = 1").Rows[0], "upd", "age")); // key second to last
         var keyFirst = db.DBList("SELECT id, name FROM upd WHERE id = 2");
         keyFirst.Rows[0]["name"] = "Ed";
         Assert.Equal("0", db.UpDataDB(keyFirst.Rows[0], "upd", "id")); // key first of two
-        Assert.Equal("1,Cy,30;2,Ed,41", Rows(db.DBList("SELECT * FROM upd ORDER BY id")));
+        Assert.Equal("1,Cy,30;2,Ed,41", Tables.Rows(db.DBList("SELECT * FROM upd ORDER BY id")));
     }
 
     [Fact]
     public void DelDbAndXDelDbRemoveRowsByKey()
     {
-        var t = People("del");
+        var t = Tables.People(Exec, "del");
         t.Rows.Add(3, "Cy", 50);
         db.XInsDb(t, "del", "");
         Assert.Equal("0", db.DelDb(t.Rows[2], "del", "id"));
@@ -124,13 +107,13 @@ public class SqlDBbTests : IClassFixture<SqlServerStandIn>
     [Fact]
     public void SqlDbUpDateWritesAddedChangedAndDeletedRowsBack()
     {
-        db.XInsDb(People("upd2"), "upd2", "");
+        db.XInsDb(Tables.People(Exec, "upd2"), "upd2", "");
         var t = db.DBList("SELECT * FROM upd2");
         t.Rows[0]["age"] = 31;
         t.Rows[1].Delete();
         t.Rows.Add(3, "Cy", 50);
         Assert.Equal("0", db.SqlDbUpDate(t, "upd2", "SELECT * FROM upd2"));
-        Assert.Equal("1,Ann,31;3,Cy,50", Rows(db.DBList("SELECT * FROM upd2 ORDER BY id")));
+        Assert.Equal("1,Ann,31;3,Cy,50", Tables.Rows(db.DBList("SELECT * FROM upd2 ORDER BY id")));
     }
 
     [Fact]
