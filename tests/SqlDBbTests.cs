@@ -71,58 +71,18 @@ public class SqlDBbTests : IClassFixture<SqlServerStandIn>
     [Fact]
     public void XInsDbInsertsEveryRowLeavingOutThePcsColumn()
     {
-        var t = Tables.People(Exec, "xins");
+        var t = DbChecks.People(Exec, "xins");
         t.Rows[0]["id"] = 9;
         db.XInsDb(t, "xins", "id");
-        Assert.Equal("1,Ann,30;2,Bob,40", Tables.Rows(db.DBList("SELECT * FROM xins ORDER BY id")));
+        Assert.Equal("1,Ann,30;2,Bob,40", DbChecks.Rows(db.DBList("SELECT * FROM xins ORDER BY id")));
     }
 
     [Fact]
-    public void UpDataDBAndXUpDataDBChangeRowsByKeyWhereverTheKeyStands()
-    {
-        var t = Tables.People(Exec, "upd");
-        db.XInsDb(t, "upd", "");
-        t.Rows[0]["name"] = "Cy"; t.Rows[1]["name"] = "Di"; t.Rows[1]["age"] = 41;
-        db.XUpDataDB(t, "upd", "id");
-        Assert.Equal("1,Cy,30;2,Di,41", Tables.Rows(db.DBList("SELECT * FROM upd ORDER BY id")));
-        Assert.Equal("0", db.UpDataDB(db.DBList("SELECT name, age FROM upd WHERE id = 1").Rows[0], "upd", "age")); // key second to last
-        var keyFirst = db.DBList("SELECT id, name FROM upd WHERE id = 2");
-        keyFirst.Rows[0]["name"] = "Ed";
-        Assert.Equal("0", db.UpDataDB(keyFirst.Rows[0], "upd", "id")); // key first of two
-        Assert.Equal("1,Cy,30;2,Ed,41", Tables.Rows(db.DBList("SELECT * FROM upd ORDER BY id")));
-    }
+    public void UpDataDBAndXUpDataDBChangeRowsByKeyWhereverTheKeyStands() { DbChecks.UpDataDBChangesRowsByKeyWhereverTheKeyStands(db, Exec); }
 
     [Fact]
-    public void DelDbAndXDelDbRemoveRowsByKey()
-    {
-        var t = Tables.People(Exec, "del");
-        t.Rows.Add(3, "Cy", 50);
-        db.XInsDb(t, "del", "");
-        Assert.Equal("0", db.DelDb(t.Rows[2], "del", "id"));
-        t.Rows.RemoveAt(2);
-        db.XDelDb(t, "del", "name");
-        Assert.Equal(0, db.DBList("SELECT * FROM del").Rows.Count);
-    }
+    public void DelDbAndXDelDbRemoveRowsByKey() { DbChecks.DelDbRemovesRowsByKey(db, Exec); }
 
     [Fact]
-    public void SqlDbUpDateWritesAddedChangedAndDeletedRowsBack()
-    {
-        db.XInsDb(Tables.People(Exec, "upd2"), "upd2", "");
-        var t = db.DBList("SELECT * FROM upd2");
-        t.Rows[0]["age"] = 31;
-        t.Rows[1].Delete();
-        t.Rows.Add(3, "Cy", 50);
-        Assert.Equal("0", db.SqlDbUpDate(t, "upd2", "SELECT * FROM upd2"));
-        Assert.Equal("1,Ann,31;3,Cy,50", Tables.Rows(db.DBList("SELECT * FROM upd2 ORDER BY id")));
-    }
-
-    [Fact]
-    public void SqlDbUpDateGivesOneForASelectWithoutAKey()
-    {
-        Exec("CREATE TABLE nokey (name nvarchar(20))");
-        Exec("INSERT INTO nokey VALUES ('Ann')");
-        var t = db.DBList("SELECT * FROM nokey");
-        t.Rows[0]["name"] = "Bob";
-        Assert.Equal("1", db.SqlDbUpDate(t, "nokey", "SELECT * FROM nokey"));
-    }
+    public void SqlDbUpDateWritesRowsBackAndGivesOneWithoutAKey() { DbChecks.UpDateWritesRowsBackAndGivesOneWithoutAKey(db, Exec, db.SqlDbUpDate); }
 }
