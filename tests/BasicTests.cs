@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using RalveBex;
 using Xunit;
@@ -58,5 +59,26 @@ public class BasicTests
         Assert.True(File.Exists(TempFile));
         new SqlDBb().ClearTempFile();
         Assert.False(File.Exists(TempFile));
+    }
+
+    // The RTF that both calls build: the goal sizes in twips, then the WMF (32 bytes from the GDI+ stand-in) in hex.
+    static void AssertRtfOfPicture(string rtf)
+    {
+        Assert.Matches("^" + Regex.Escape(@"{\rtf1\ansi\ansicpg1252\deff0\deflang1033{\pict\wmetafile8\picwgoal300\pichgoal150 ") + "[0-9A-F]{64}}$", rtf);
+    }
+
+    [Fact]
+    public void ImageToRichTextBoxTurnsAPictureFileIntoRtf()
+    {
+        string file = Path.GetTempFileName();
+        Picture().Save(file, System.Drawing.Imaging.ImageFormat.Png);
+        AssertRtfOfPicture(new ImageReset().ImageToRichTextBox(file));
+        File.Delete(file);
+    }
+
+    [Fact]
+    public void ImageToRichTextBox2TurnsAPictureIntoRtf()
+    {
+        AssertRtfOfPicture(new ImageReset().ImageToRichTextBox2(Picture()));
     }
 }
