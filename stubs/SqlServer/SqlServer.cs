@@ -198,8 +198,7 @@ class SqlServer
                 W.Write(e.Message.Contains("UNIQUE constraint") ? 2627 : (int)e.ErrorCode);
                 W.Write(new byte[] { 1, 16 }); // state, class
                 string text = e.Message.Replace("\r", "").Replace('\n', ' ');
-                W.Write((ushort)text.Length);
-                W.Write(Encoding.Unicode.GetBytes(text));
+                UsVarChar(text);
                 BVarChar("SqlServer stand-in");
                 BVarChar("");
                 W.Write(1); // line
@@ -223,7 +222,7 @@ class SqlServer
         if (!Browse) return;
         // TABNAME and COLINFO, so that SqlCommandBuilder learns each column's base table and the key.
         var tables = columns.Select(c => c["BaseTableName"] as string).Where(t => !string.IsNullOrEmpty(t)).Distinct().ToList();
-        Token(0xA4, () => tables.ForEach(t => { W.Write((byte)1); W.Write((ushort)t.Length); W.Write(Encoding.Unicode.GetBytes(t)); }));
+        Token(0xA4, () => tables.ForEach(t => { W.Write((byte)1); UsVarChar(t); }));
         Token(0xA5, () =>
         {
             for (int i = 0; i < columns.Length; i++)
@@ -356,6 +355,12 @@ class SqlServer
     void BVarChar(string s)
     {
         W.Write((byte)s.Length);
+        W.Write(Encoding.Unicode.GetBytes(s));
+    }
+
+    void UsVarChar(string s)
+    {
+        W.Write((ushort)s.Length);
         W.Write(Encoding.Unicode.GetBytes(s));
     }
 
