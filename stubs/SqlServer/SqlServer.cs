@@ -239,6 +239,9 @@ class SqlServer
 
     static int Size(DataRow column) { return (int)column["ColumnSize"]; }
 
+    // Long strings and binaries go as PLP (the max form): past 4000 characters or 8000 bytes.
+    static bool IsPlp(Type t, DataRow column) { return Size(column) > (t == typeof(byte[]) ? 8000 : 4000); }
+
     // Precision and scale of a decimal column as declared; SQL Server's default (18,0) otherwise.
     static byte[] Precision(DataRow column)
     {
@@ -252,8 +255,8 @@ class SqlServer
         else if (t == typeof(double)) W.Write(new byte[] { 0x6D, 8 });
         else if (t == typeof(DateTime)) W.Write(new byte[] { 0x6F, 8 });
         else if (t == typeof(decimal)) { W.Write(new byte[] { 0x6A, 17 }); W.Write(Precision(column)); }
-        else if (t == typeof(byte[])) { W.Write((byte)0xA5); W.Write((ushort)(Size(column) <= 8000 ? Size(column) : 0xFFFF)); }
-        else { W.Write((byte)0xE7); W.Write((ushort)(Size(column) <= 4000 ? 2 * Size(column) : 0xFFFF)); W.Write(Collation); }
+        else if (t == typeof(byte[])) { W.Write((byte)0xA5); W.Write((ushort)(IsPlp(t, column) ? 0xFFFF : Size(column))); }
+        else { W.Write((byte)0xE7); W.Write((ushort)(IsPlp(t, column) ? 0xFFFF : 2 * Size(column))); W.Write(Collation); }
     }
 
     void Write(Type t, DataRow column, object value)
@@ -283,8 +286,7 @@ class SqlServer
         else
         {
             var bytes = isNull ? null : t == typeof(byte[]) ? (byte[])value : Encoding.Unicode.GetBytes(Convert.ToString(value));
-            int limit = t == typeof(byte[]) ? 8000 : 4000;
-            if (Size(column) > limit) // PLP: total length, one chunk, terminator
+            if (IsPlp(t, column)) // PLP: total length, one chunk, terminator
             {
                 if (bytes == null) { W.Write(ulong.MaxValue); return; }
                 W.Write((ulong)bytes.Length);
