@@ -351,11 +351,12 @@ namespace RalveBex
                 }
             }
             Cmd.InsertCommand = new System.Data.OleDb.OleDbCommand(Xstr1 + Xstr2, Conn);
-            // With positional binding, parameter order must match placeholder order; when the PCS
-            // column is left out of the statement its parameter still shifts the ones after it.
+            // With positional binding, parameter order must match placeholder order, so the PCS
+            // column left out of the statement gets no parameter either.
             for (i = 0; i < Trows.ItemArray.Length; i++)
             {
-                Cmd.InsertCommand.Parameters.Add(new System.Data.OleDb.OleDbParameter("@" + Trows.Table.Columns[i].Caption, Trows[i]));
+                if (i == Trows.ItemArray.Length - 1 || Trows.Table.Columns[i].Caption != PCS)
+                    Cmd.InsertCommand.Parameters.Add(new System.Data.OleDb.OleDbParameter("@" + Trows.Table.Columns[i].Caption, Trows[i]));
             }
             Cmd.InsertCommand.Connection.Open();//打开数据库连接 
             try
@@ -410,10 +411,13 @@ namespace RalveBex
                 }
             }
             Cmd.UpdateCommand = new System.Data.OleDb.OleDbCommand(Xstr1, Conn);
+            // Parameters bind by position: the columns of the SET list in their order, then the key.
             for (i = 0; i < Trows.ItemArray.Length; i++)
             {
-                Cmd.UpdateCommand.Parameters.Add(new System.Data.OleDb.OleDbParameter("@" + Trows.Table.Columns[i].Caption, Trows[i]));
+                if (i == Trows.ItemArray.Length - 1 || Trows.Table.Columns[i].Caption != GJText)
+                    Cmd.UpdateCommand.Parameters.Add(new System.Data.OleDb.OleDbParameter("@" + Trows.Table.Columns[i].Caption, Trows[i]));
             }
+            Cmd.UpdateCommand.Parameters.Add(new System.Data.OleDb.OleDbParameter("@" + GJText, Trows[GJText]));
             Cmd.UpdateCommand.Connection.Open();//打开数据库连接 
             try
             {

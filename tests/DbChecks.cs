@@ -31,11 +31,14 @@ static class DbChecks
         t.Rows[0]["name"] = "Cy"; t.Rows[1]["name"] = "Di"; t.Rows[1]["age"] = 41;
         db.XUpDataDB(t, "upd", "id");
         Assert.Equal("1,Cy,30;2,Di,41", Rows(db.DBList("SELECT * FROM upd ORDER BY id")));
-        Assert.Equal("0", db.UpDataDB(db.DBList("SELECT name, age FROM upd WHERE id = 1").Rows[0], "upd", "age")); // key second to last
+        Assert.Equal("0", db.UpDataDB(db.DBList("SELECT name, age FROM upd WHERE id = 1").Rows[0], "upd", "age")); // key last
+        DataTable keyMiddle = db.DBList("SELECT name, id, age FROM upd WHERE id = 1");
+        keyMiddle.Rows[0]["age"] = 32;
+        Assert.Equal("0", db.UpDataDB(keyMiddle.Rows[0], "upd", "id")); // key second to last
         DataTable keyFirst = db.DBList("SELECT id, name FROM upd WHERE id = 2");
         keyFirst.Rows[0]["name"] = "Ed";
         Assert.Equal("0", db.UpDataDB(keyFirst.Rows[0], "upd", "id")); // key first of two
-        Assert.Equal("1,Cy,30;2,Ed,41", Rows(db.DBList("SELECT * FROM upd ORDER BY id")));
+        Assert.Equal("1,Cy,32;2,Ed,41", Rows(db.DBList("SELECT * FROM upd ORDER BY id")));
     }
 
     public static void DelDbRemovesRowsByKey(dynamic db, Action<string> exec)

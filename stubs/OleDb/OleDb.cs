@@ -1,11 +1,13 @@
 // A stand-in for an OLE DB provider, not OLE DB: Mono's System.Data.OleDb throws "not implemented", so where
 // the build is not on Windows these types are compiled into RalveBex in place of System.Data's. It holds
 // only the members that class OleDb calls and hands the work on to SQLite, through Mono.Data.Sqlite, in the
-// database file that the connection string's Data Source names. A failed statement throws OleDbException
-// whose ErrorCode is an HRESULT, as a provider's is.
+// database file that the connection string's Data Source names. Parameters bind by position, as OLE DB's do:
+// each @name placeholder takes the next parameter, whatever its name. A failed statement throws
+// OleDbException whose ErrorCode is an HRESULT, as a provider's is.
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
 namespace System.Data.OleDb
@@ -27,7 +29,7 @@ namespace System.Data.OleDb
     public class OleDbParameter
     {
         internal readonly SqliteParameter Sqlite;
-        public OleDbParameter(string name, object value) { Sqlite = new SqliteParameter(name, value); }
+        public OleDbParameter(string name, object value) { Sqlite = new SqliteParameter { Value = value }; } // bound by position, not name
     }
 
     public class OleDbParameterCollection
@@ -46,7 +48,7 @@ namespace System.Data.OleDb
 
         public int ExecuteNonQuery()
         {
-            var command = new SqliteCommand(Text, Connection.Db);
+            var command = new SqliteCommand(Regex.Replace(Text, @"@\w+", "?"), Connection.Db);
             foreach (var p in Parameters.Items) command.Parameters.Add(p.Sqlite);
             return OleDbException.Run(command.ExecuteNonQuery);
         }
