@@ -20,10 +20,10 @@ namespace RalveBex
     {
         /// <summary>
         /// The connection string is the first line of SqlDBText.txt in the startup folder, read
-        /// when the class is first used; a missing file makes type initialization fail. The reader
-        /// is never closed.
+        /// when the class is first used; a missing file makes type initialization fail. The file
+        /// is closed once that line is read.
         /// </summary>
-        public static SqlConnection Conn = new SqlConnection(new StreamReader(System.Windows.Forms.Application.StartupPath + "\\SqlDBText.txt").ReadLine());
+        public static SqlConnection Conn = new SqlConnection(File.ReadLines(System.Windows.Forms.Application.StartupPath + "\\SqlDBText.txt").FirstOrDefault());
         public static DataTable Dt;
         public static DataSet Ds;
         /// <summary>
@@ -258,7 +258,7 @@ namespace RalveBex
         /// The OLE DB connection string is the first line of OleDBText.txt in the startup folder,
         /// read on first use of this class.
         /// </summary>
-        public static System.Data.OleDb.OleDbConnection Conn = new System.Data.OleDb.OleDbConnection(new StreamReader(System.Windows.Forms.Application.StartupPath + "\\OleDBText.txt").ReadLine());
+        public static System.Data.OleDb.OleDbConnection Conn = new System.Data.OleDb.OleDbConnection(File.ReadLines(System.Windows.Forms.Application.StartupPath + "\\OleDBText.txt").FirstOrDefault());
         public static DataTable Dt;
         public static DataSet Ds;
         public static System.Data.OleDb.OleDbDataAdapter Cmd;
