@@ -301,10 +301,9 @@ namespace RalveBex
             }
             catch (System.Data.OleDb.OleDbException SqlEx)
             {
-                // ErrorCode on an OleDbException is an HRESULT, not the server error number
-                // checked in the SqlDb version, so the "1" branch is compared against a different
-                // kind of value.
-                if (SqlEx.ErrorCode == 2627)
+                // ErrorCode on an OleDbException is an HRESULT; the server error number checked in
+                // the SqlDb version is the NativeError of the provider's first error.
+                if (SqlEx.Errors[0].NativeError == 2627)
                 {
                     Cmd.DeleteCommand.Connection.Close();
                     return "1";
@@ -365,7 +364,7 @@ namespace RalveBex
             }
             catch (System.Data.OleDb.OleDbException SqlEx)
             {
-                if (SqlEx.ErrorCode == 2627)
+                if (SqlEx.Errors[0].NativeError == 2627)
                 {
                     Cmd.InsertCommand.Connection.Close();
                     return "1";
@@ -425,7 +424,7 @@ namespace RalveBex
             }
             catch (System.Data.OleDb.OleDbException SqlEx)
             {
-                if (SqlEx.ErrorCode == 2627)
+                if (SqlEx.Errors[0].NativeError == 2627)
                 {
                     Cmd.UpdateCommand.Connection.Close();
                     return "1";

@@ -3,7 +3,8 @@
 // only the members that class OleDb calls and hands the work on to SQLite, through Mono.Data.Sqlite, in the
 // database file that the connection string's Data Source names. Parameters bind by position, as OLE DB's do:
 // each @name placeholder takes the next parameter, whatever its name. A failed statement throws
-// OleDbException whose ErrorCode is an HRESULT, as a provider's is.
+// OleDbException whose ErrorCode is an HRESULT, as a provider's is, and whose one error's NativeError is
+// SQLite's error code.
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Runtime.InteropServices;
@@ -76,11 +77,21 @@ namespace System.Data.OleDb
         public OleDbCommandBuilder(OleDbDataAdapter adapter) { new SqliteCommandBuilder(adapter.Sqlite); }
     }
 
+    public sealed class OleDbError
+    {
+        public int NativeError { get; internal set; }
+    }
+
     public sealed class OleDbException : ExternalException
     {
         // DB_E_INTEGRITYVIOLATION for a constraint violation, E_FAIL otherwise.
         OleDbException(SqliteException e)
-            : base(e.Message, unchecked(e.ErrorCode == SQLiteErrorCode.Constraint ? (int)0x80040E2F : (int)0x80004005)) { }
+            : base(e.Message, unchecked(e.ErrorCode == SQLiteErrorCode.Constraint ? (int)0x80040E2F : (int)0x80004005))
+        {
+            Errors = new[] { new OleDbError { NativeError = (int)e.ErrorCode } };
+        }
+
+        public OleDbError[] Errors { get; }
 
         internal static T Run<T>(Func<T> work)
         {
