@@ -515,8 +515,9 @@ namespace RalveBex
                 strbmp = new StringBuilder();
                 ms = new MemoryStream();
                 // The metafile needs a reference device context; a throwaway RichTextBox's
-                // Graphics provides it and is disposed once the Metafile is created.
-                Graphics r = g = new RichTextBox().CreateGraphics();
+                // Graphics provides it, and both are disposed once the Metafile is created.
+                RichTextBox box = new RichTextBox();
+                Graphics r = g = box.CreateGraphics();
                 try
                 {
                     IntPtr _hdc = g.GetHdc();
@@ -526,6 +527,7 @@ namespace RalveBex
                 finally
                 {
                     r?.Dispose();
+                    box.Dispose();
                 }
                 using (g = Graphics.FromImage(mf))
                 {
@@ -538,6 +540,7 @@ namespace RalveBex
                 uint _bufferSize = GdipEmfToWmfBits(_henhmetafile, 0, null, 8, EmfToWmfBitsFlags.EmfToWmfBitsFlagsDefault);
                 byte[] pByte = new byte[_bufferSize];
                 uint _convertedSize = GdipEmfToWmfBits(_henhmetafile, _bufferSize, pByte, 8, EmfToWmfBitsFlags.EmfToWmfBitsFlagsDefault);
+                DeleteEnhMetaFile(_henhmetafile);
                 for (int i = 0; i < pByte.Length; i++)
                 {
                     // Each byte becomes two uppercase hex digits, the form RTF expects for picture
@@ -565,6 +568,7 @@ namespace RalveBex
                 g?.Dispose();
                 mf?.Dispose();
                 ms?.Dispose();
+                _image.Dispose();
             }
         }
 
@@ -583,7 +587,8 @@ namespace RalveBex
             {
                 strbmp = new StringBuilder();
                 ms = new MemoryStream();
-                Graphics r = g = new RichTextBox().CreateGraphics();
+                RichTextBox box = new RichTextBox();
+                Graphics r = g = box.CreateGraphics();
                 try
                 {
                     IntPtr _hdc = g.GetHdc();
@@ -593,6 +598,7 @@ namespace RalveBex
                 finally
                 {
                     r?.Dispose();
+                    box.Dispose();
                 }
                 using (g = Graphics.FromImage(mf))
                 {
@@ -605,6 +611,7 @@ namespace RalveBex
                 uint _bufferSize = GdipEmfToWmfBits(_henhmetafile, 0, null, 8, EmfToWmfBitsFlags.EmfToWmfBitsFlagsDefault);
                 byte[] pByte = new byte[_bufferSize];
                 uint _convertedSize = GdipEmfToWmfBits(_henhmetafile, _bufferSize, pByte, 8, EmfToWmfBitsFlags.EmfToWmfBitsFlagsDefault);
+                DeleteEnhMetaFile(_henhmetafile);
                 for (int i = 0; i < pByte.Length; i++)
                 {
                     strbmp.Append($"{pByte[i]:X2}");
@@ -636,6 +643,10 @@ namespace RalveBex
         /// <param name="_flags">the WMF image flags</param>
         [System.Runtime.InteropServices.DllImport("gdiplus.dll")]
         private static extern uint GdipEmfToWmfBits(IntPtr _hEmf, uint _bufferSize, byte[] _buffer, int _mappingMode, EmfToWmfBitsFlags _flags);
+
+        // GetHenhmetafile leaves the EMF handle to its caller, who deletes it once it is converted.
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteEnhMetaFile(IntPtr _hEmf);
 
         private enum EmfToWmfBitsFlags
         {

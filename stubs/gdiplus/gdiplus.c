@@ -30,3 +30,11 @@ unsigned int GdipEmfToWmfBits(void *hEmf, unsigned int bufferSize, unsigned char
     put16(buffer + 30, 0);
     return SIZE;
 }
+
+/* GDI's DeleteEnhMetaFile, which Mono lacks. On Mono, Metafile.GetHenhmetafile hands out the GDI+ metafile
+ * itself, which Metafile.Dispose frees, so there is no separate EMF handle to delete: it returns TRUE. */
+int DeleteEnhMetaFile(void *hEmf)
+{
+    (void)hEmf;
+    return 1;
+}
