@@ -53,7 +53,7 @@ namespace RalveBex
         {
             // The loop works on a copy of the table, and the per-row result strings are discarded,
             // so a failed row does not stop the rows after it and nothing is rolled back.
-            int i; DataTable Dt2 = new DataTable();
+            int i; DataTable Dt2;
             Dt2 = Dt1.Copy();
             for (i = 0; i < Dt2.Rows.Count; i++)
             {
@@ -97,7 +97,7 @@ namespace RalveBex
 
         public void XInsDb(DataTable Dt1, string TabName, string PCS)//多行插入数据
         {
-            int i; DataTable Dt2 = new DataTable();
+            int i; DataTable Dt2;
             Dt2 = Dt1.Copy();
             for (i = 0; i < Dt2.Rows.Count; i++)
             {
@@ -161,7 +161,7 @@ namespace RalveBex
 
         public void XUpDataDB(DataTable Dt1, string TabName, string GJText)//多行修改统一行列,第三参数为下标主键
         {
-            int i; DataTable Dt2 = new DataTable();
+            int i; DataTable Dt2;
             Dt2 = Dt1.Copy();
             for (i = 0; i < Dt2.Rows.Count; i++)
             {
@@ -279,7 +279,7 @@ namespace RalveBex
         //该功能可以执行增删改，推荐增，没有回滚命令
         public void XDelDb(DataTable Dt1, string TabName, string GJText)//多行删除数据
         {
-            int i; DataTable Dt2 = new DataTable();
+            int i; DataTable Dt2;
             Dt2 = Dt1.Copy();
             for (i = 0; i < Dt2.Rows.Count; i++)
             {
@@ -320,7 +320,7 @@ namespace RalveBex
 
         public void XInsDb(DataTable Dt1, string TabName, string PCS)//多行插入数据
         {
-            int i; DataTable Dt2 = new DataTable();
+            int i; DataTable Dt2;
             Dt2 = Dt1.Copy();
             for (i = 0; i < Dt2.Rows.Count; i++)
             {
@@ -381,7 +381,7 @@ namespace RalveBex
 
         public void XUpDataDB(DataTable Dt1, string TabName, string GJText)//多行修改统一行列,第三参数为下标主键
         {
-            int i; DataTable Dt2 = new DataTable();
+            int i; DataTable Dt2;
             Dt2 = Dt1.Copy();
             for (i = 0; i < Dt2.Rows.Count; i++)
             {
