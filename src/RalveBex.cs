@@ -517,7 +517,7 @@ namespace RalveBex
                 // The metafile needs a reference device context; a throwaway RichTextBox's
                 // Graphics provides it, and both are disposed once the Metafile is created.
                 RichTextBox box = new RichTextBox();
-                Graphics r = g = box.CreateGraphics();
+                g = box.CreateGraphics();
                 try
                 {
                     IntPtr _hdc = g.GetHdc();
@@ -526,7 +526,7 @@ namespace RalveBex
                 }
                 finally
                 {
-                    r?.Dispose();
+                    g.Dispose();
                     box.Dispose();
                 }
                 using (g = Graphics.FromImage(mf))
@@ -588,7 +588,7 @@ namespace RalveBex
                 strbmp = new StringBuilder();
                 ms = new MemoryStream();
                 RichTextBox box = new RichTextBox();
-                Graphics r = g = box.CreateGraphics();
+                g = box.CreateGraphics();
                 try
                 {
                     IntPtr _hdc = g.GetHdc();
@@ -597,7 +597,7 @@ namespace RalveBex
                 }
                 finally
                 {
-                    r?.Dispose();
+                    g.Dispose();
                     box.Dispose();
                 }
                 using (g = Graphics.FromImage(mf))
