@@ -539,7 +539,7 @@ namespace RalveBex
                 // the buffer. 8 is the mapping mode passed to GDI+.
                 uint _bufferSize = GdipEmfToWmfBits(_henhmetafile, 0, null, 8, EmfToWmfBitsFlags.EmfToWmfBitsFlagsDefault);
                 byte[] pByte = new byte[_bufferSize];
-                uint _convertedSize = GdipEmfToWmfBits(_henhmetafile, _bufferSize, pByte, 8, EmfToWmfBitsFlags.EmfToWmfBitsFlagsDefault);
+                GdipEmfToWmfBits(_henhmetafile, _bufferSize, pByte, 8, EmfToWmfBitsFlags.EmfToWmfBitsFlagsDefault);
                 DeleteEnhMetaFile(_henhmetafile);
                 for (int i = 0; i < pByte.Length; i++)
                 {
@@ -610,7 +610,7 @@ namespace RalveBex
                 // differ only in where the image comes from.
                 uint _bufferSize = GdipEmfToWmfBits(_henhmetafile, 0, null, 8, EmfToWmfBitsFlags.EmfToWmfBitsFlagsDefault);
                 byte[] pByte = new byte[_bufferSize];
-                uint _convertedSize = GdipEmfToWmfBits(_henhmetafile, _bufferSize, pByte, 8, EmfToWmfBitsFlags.EmfToWmfBitsFlagsDefault);
+                GdipEmfToWmfBits(_henhmetafile, _bufferSize, pByte, 8, EmfToWmfBitsFlags.EmfToWmfBitsFlagsDefault);
                 DeleteEnhMetaFile(_henhmetafile);
                 for (int i = 0; i < pByte.Length; i++)
                 {
