@@ -548,17 +548,17 @@ namespace RalveBex
                     strbmp.Append($"{pByte[i]:X2}");
                 }
                 var strPicText = new StringBuilder();
-                string a1 = @"{\rtf1\ansi\ansicpg1252\deff0\deflang1033";
+                string rtfHead = @"{\rtf1\ansi\ansicpg1252\deff0\deflang1033";
                 // picwgoal and pichgoal are in twips; multiplying pixels by 15 assumes 96 DPI, so
                 // a 200-pixel-wide image becomes 3000 twips.
-                string a2 = @"{\pict\wmetafile8\picwgoal" + _image.Width * 15 + @"\pichgoal" + _image.Height * 15 + " ";
-                // Only the pict group is closed here; the outer rtf1 group opened in a1 stays
+                string pictHead = @"{\pict\wmetafile8\picwgoal" + _image.Width * 15 + @"\pichgoal" + _image.Height * 15 + " ";
+                // Only the pict group is closed here; the outer rtf1 group opened in rtfHead stays
                 // unclosed in the returned string.
-                string a3 = @"}";
-                strPicText.Append(a1);
-                strPicText.Append(a2);
+                string pictEnd = @"}";
+                strPicText.Append(rtfHead);
+                strPicText.Append(pictHead);
                 strPicText.Append(strbmp.ToString());
-                strPicText.Append(a3);
+                strPicText.Append(pictEnd);
                 return strPicText.ToString();
             }
             finally
@@ -617,13 +617,13 @@ namespace RalveBex
                     strbmp.Append($"{pByte[i]:X2}");
                 }
                 var strPicText = new StringBuilder();
-                string a1 = @"{\rtf1\ansi\ansicpg1252\deff0\deflang1033";
-                string a2 = @"{\pict\wmetafile8\picwgoal" + _image.Width * 15 + @"\pichgoal" + _image.Height * 15 + " ";
-                string a3 = @"}";
-                strPicText.Append(a1);
-                strPicText.Append(a2);
+                string rtfHead = @"{\rtf1\ansi\ansicpg1252\deff0\deflang1033";
+                string pictHead = @"{\pict\wmetafile8\picwgoal" + _image.Width * 15 + @"\pichgoal" + _image.Height * 15 + " ";
+                string pictEnd = @"}";
+                strPicText.Append(rtfHead);
+                strPicText.Append(pictHead);
                 strPicText.Append(strbmp.ToString());
-                strPicText.Append(a3);
+                strPicText.Append(pictEnd);
                 return strPicText.ToString();
             }
             finally
